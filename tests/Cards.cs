@@ -32,7 +32,10 @@ namespace Tests
         {
             foreach (Process p in processes)
                 if (!p.HasExited)
+                {
                     Process.GetProcessById(p.Id).Kill();
+                    p.WaitForExit();
+                }
         }
     }
 }

@@ -33,6 +33,7 @@ namespace WindowsFormsApplication1
             DAQ4.Text = "DAQ4 disconnected!";
             DAQ5.Text = "DAQ5 disconnected!";
             label2.Text = "";
+            Server_TCPOpen(8234);
         }
         [DllImport("VK70xNMC_DAQ2.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int VK70xNMC_Set_SystemMode(int mci, int modelval, int samplemethod, int sdfilefmt);
