@@ -72,16 +72,15 @@ static void *card_acceptor(void *arg)
     pthread_t t;
     (void)arg;
     while ((fd = accept(listen_fd, NULL, NULL)) >= 0) {
-        Card *c = calloc(1, sizeof(Card));
-        c->fd = fd;
+        Card *c;
         pthread_mutex_lock(&lock);
         if (ncards == MAX_CARDS) {
             pthread_mutex_unlock(&lock);
             close(fd);
-            free(c);
             continue;
         }
-        cards[ncards++] = c;
+        c = cards[ncards++] = calloc(1, sizeof(Card));
+        c->fd = fd;
         pthread_mutex_unlock(&lock);
         pthread_create(&t, NULL, card_reader, c);
         pthread_detach(t);

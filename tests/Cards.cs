@@ -33,7 +33,7 @@ namespace Tests
             foreach (Process p in processes)
                 if (!p.HasExited)
                 {
-                    Process.GetProcessById(p.Id).Kill();
+                    p.Kill();
                     p.WaitForExit();
                 }
         }
