@@ -114,6 +114,8 @@ namespace Tests
             Thread.Sleep(300);
             Form1.Server_Get_RxTotoalBytes(ref bytes, 1);
             Assert.Equal(0, bytes);
+            Cards.End(cards[1]);
+            Assert.True(Pump(() => Text("label1").StartsWith("已连接卡（1）")), Text("label1"));
         }
 
         [Fact]

@@ -219,6 +219,7 @@ namespace WindowsFormsApplication1
                         DAQ5.Text = "DAQ5 stop!";
                 }
                 timer2.Enabled = false;
+                timer1.Enabled = true;
             }
         }
 
