@@ -6,7 +6,7 @@ namespace WindowsFormsApplication1
 {
     public partial class Form1 : Form
     {
-        private int ConenctedCardNum;
+        private int ConnectedCardNum;
         private int DAQ1SampleNum;
         private int DAQ2SampleNum;
         private int DAQ3SampleNum;
@@ -20,7 +20,7 @@ namespace WindowsFormsApplication1
             timer1.Enabled = true;
             timer2.Interval = 10;
             timer2.Enabled = false;
-            ConenctedCardNum = 0;
+            ConnectedCardNum = 0;
             DAQ1SampleNum = 0;
             DAQ2SampleNum = 0;
             DAQ3SampleNum = 0;
@@ -103,12 +103,12 @@ namespace WindowsFormsApplication1
 
         private void button3_Click(object sender, EventArgs e)
         {
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
                 label2.Text = "Start to Setup!";
                 timer1.Enabled = false;
                 timer2.Enabled = false;
-                for (int i = 0; i < ConenctedCardNum; i++)
+                for (int i = 0; i < ConnectedCardNum; i++)
                 {
                     int res = VK70xNMC_Initialize(i, 4.0, 24, 1000, 0, 0, 0, 0);
                     if (res >= 0)
@@ -150,12 +150,12 @@ namespace WindowsFormsApplication1
 
         private void button1_Click(object sender, EventArgs e)
         {
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
                 label2.Text = "Start to Setup!";
                 timer1.Enabled = false;
                 timer2.Enabled = false;
-                for (int i = 0; i < ConenctedCardNum; i++)
+                for (int i = 0; i < ConnectedCardNum; i++)
                 {
                     int res = VK70xNMC_StartSampling(i);
                     if (res >= 0)
@@ -198,9 +198,9 @@ namespace WindowsFormsApplication1
 
         private void button2_Click(object sender, EventArgs e)
         {
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
-                for (int i = 0; i < ConenctedCardNum; i++)
+                for (int i = 0; i < ConnectedCardNum; i++)
                 {
                     int res = VK70xNMC_StopSampling(i);
                     if (res >= 0)
@@ -232,7 +232,7 @@ namespace WindowsFormsApplication1
             res = Server_Get_ConnectedClientNumbers(ref cnum);
             if (res >= 0)
             {
-                ConenctedCardNum = cnum;
+                ConnectedCardNum = cnum;
                 res = Server_Get_RxTotoalBytes(ref totalbytesnum, 1);
                 label1.Text = "已连接卡（" + String.Format("{0}", cnum) + "）传输速度：" + String.Format("{0}", totalbytesnum) + "字节每秒";
             }
@@ -242,9 +242,9 @@ namespace WindowsFormsApplication1
         {
             int res;
             double[] pbuffer = new double[12000];
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
-                for (int i = 0; i < ConenctedCardNum; i++)
+                for (int i = 0; i < ConnectedCardNum; i++)
                 {
                     res = VK70xNMC_GetFourChannel(i, pbuffer, 1000);
                     if (res > 0)

@@ -136,7 +136,7 @@ namespace Tests
         {
             ConnectTwoCards();
             Cards.End(cards[1]);
-            // Waits without Pump, so that timer1 does not tick and ConenctedCardNum stays at 2.
+            // Waits without Pump, so that timer1 does not tick and ConnectedCardNum stays at 2.
             int cnum = 2;
             for (int i = 0; i < 200 && cnum != 1; i++, Thread.Sleep(10))
                 Form1.Server_Get_ConnectedClientNumbers(ref cnum);
