@@ -179,7 +179,6 @@ namespace ConsoleApplication1
             Console.WindowHeight = 47;
             Console.SetBufferSize(Console.WindowWidth, Console.WindowHeight);
 
-            socketret = -1;
             socketret = Server_TCPOpen(8234);
             Console.WriteLine("==================================================");
             Console.WriteLine("Start to monitor the DAQ device ...");

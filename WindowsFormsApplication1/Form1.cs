@@ -228,7 +228,6 @@ namespace WindowsFormsApplication1
             int res;
             int cnum = 0;
             int totalbytesnum = 0;
-            res = 0;
             res = Server_Get_ConnectedClientNumbers(ref cnum);
             if (res >= 0)
             {
